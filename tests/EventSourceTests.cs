@@ -4,6 +4,9 @@ using System.IO;
 using System.Reflection;
 using Xunit;
 
+// The tests set process environment variables, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Plus.EverDrv.Tests
 {
     public class EventSourceTests
