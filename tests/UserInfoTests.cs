@@ -57,8 +57,9 @@ namespace Plus.EverDrv.Tests
         public void ReadFile_of_a_file_cut_short_throws()
         {
             new UserInfo { UserName = "alice", Password = "secret1" }.WriteFile();
-            byte[] bytes = File.ReadAllBytes(SettingsFile());
-            File.WriteAllBytes(SettingsFile(), bytes.Take(bytes.Length - 3).ToArray());
+            string file = SettingsFile();
+            byte[] bytes = File.ReadAllBytes(file);
+            File.WriteAllBytes(file, bytes.Take(bytes.Length - 3).ToArray());
             Assert.ThrowsAny<CryptographicException>(() => UserInfo.ReadFile());
         }
 
