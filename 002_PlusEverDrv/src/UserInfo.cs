@@ -86,24 +86,25 @@ namespace Plus.EverDrv
             string filename = GetFolderNameForConfigFile() + "\\" + FILE_NAME;
             if (File.Exists(filename) == true)
             {
-                Stream inputStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-                // 配列の初期化(ファイルサイズ分)
-                byte[] readBuf = new byte[inputStream.Length];
-                //配列に読み取ったファイルの内容を格納。戻り値は読み取ったサイズ
-                inputStream.Read(readBuf, 0, readBuf.Length);
-                // The bytes must go through the same EncDec key derivation that WriteFile used, or
-                // decryption fails.
-                MemoryStream ms = new MemoryStream(EncDec.DecryptArray(readBuf));
-                BinaryReader reader = new BinaryReader(ms, Encoding.UTF8);
-                ui = new UserInfo();
-                // The read order must match the write order in WriteFile exactly.
-                ui.Version = reader.ReadString();
-                ui.UserName = reader.ReadString();
-                ui.Password = reader.ReadString();
-                ui.NoteBook = reader.ReadString();
-                ui.NoteStore = reader.ReadString();
-                ui.AccessToken = reader.ReadString();
-                inputStream.Close();
+                using (Stream inputStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    // 配列の初期化(ファイルサイズ分)
+                    byte[] readBuf = new byte[inputStream.Length];
+                    //配列に読み取ったファイルの内容を格納。戻り値は読み取ったサイズ
+                    inputStream.Read(readBuf, 0, readBuf.Length);
+                    // The bytes must go through the same EncDec key derivation that WriteFile used, or
+                    // decryption fails.
+                    MemoryStream ms = new MemoryStream(EncDec.DecryptArray(readBuf));
+                    BinaryReader reader = new BinaryReader(ms, Encoding.UTF8);
+                    ui = new UserInfo();
+                    // The read order must match the write order in WriteFile exactly.
+                    ui.Version = reader.ReadString();
+                    ui.UserName = reader.ReadString();
+                    ui.Password = reader.ReadString();
+                    ui.NoteBook = reader.ReadString();
+                    ui.NoteStore = reader.ReadString();
+                    ui.AccessToken = reader.ReadString();
+                }
             }
             else
             {
