@@ -65,13 +65,13 @@ namespace Plus.EverDrv
             writer.Flush();
 
             // ファイル保存形式を暗号化する。
-            byte[] secrefBuf = EncDec.EncryptByteArray(ms.ToArray());
+            byte[] encryptedBuf = EncDec.EncryptByteArray(ms.ToArray());
             // ファイルにセーブする。
             string filename = GetFolderNameForConfigFile() + "\\" + FILE_NAME;
             // FileMode.Create replaces any earlier file completely, so an older, longer file
             // leaves no trailing bytes.
             Stream outputStream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None);
-            outputStream.Write(secrefBuf, 0, secrefBuf.Length);
+            outputStream.Write(encryptedBuf, 0, encryptedBuf.Length);
             outputStream.Close();
         }
 
@@ -257,11 +257,10 @@ namespace Plus.EverDrv
         public static string GetFolderNameForConfigFile()
         {
             string retFolderName = String.Empty;
-            System.OperatingSystem os = System.Environment.OSVersion;
             // Only Windows versions with a major version of 6 or below use ProgramData. Any higher
             // major version, and a missing ProgramData variable, fall back to the executable's own
             // folder.
-            if (os.Version.Major <= 6)
+            if (Environment.OSVersion.Version.Major <= 6)
             {
                 string folder = Environment.GetEnvironmentVariable("ProgramData");
                 if (!String.IsNullOrEmpty(folder))
